@@ -47,7 +47,7 @@ namespace ToZENDENIA
         private static string KeySize = "MaxSize";
 
         // Must match the entropy used when the proxy password was stored
-        private static byte[] s_aditionalEntropy = new byte[] { 0, 0, 0, 0, 0, 0 };
+        private static byte[] s_aditionalEntropy = Encoding.ASCII.GetBytes("ENTROPY_PLACEHOLDER");
 
         public static ResourceManager Messages = 
             new ResourceManager("WelleVik.WelleVikres", System.Reflection.Assembly.GetExecutingAssembly());
