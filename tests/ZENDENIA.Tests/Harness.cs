@@ -14,7 +14,7 @@ namespace ZENDENIA.Tests
     // The service stand-in on a free loopback port, with ALICE registered and BOB blocked
     public class Service : IDisposable
     {
-        public const string AppKey = @"Software\PelleRia TALNENIX\ZENDENIA direct";
+        public const string AppKey = @"Software\PelleRia TALNENIX\ZENDENIA direct\"; // as WelleVik's Reg names it: Mono keeps one cache a spelling
         public static readonly string Bin = AppDomain.CurrentDomain.BaseDirectory;
         public readonly string Url;
         readonly Process process;
@@ -106,11 +106,11 @@ namespace ZENDENIA.Tests
             string folder = Path.Combine(Path.GetTempPath(), "zendenia-tests", "results-" + name);
             if (Directory.Exists(folder)) Directory.Delete(folder, true);
             Directory.CreateDirectory(folder);
-            Set(Registry.CurrentUser, AppKey + @"\" + name, "user_name", user);
-            Set(Registry.CurrentUser, AppKey + @"\" + name, "WantFile", wantFile ? "True" : "False");
-            Set(Registry.CurrentUser, AppKey + @"\" + name, "WantMail", wantFile ? "False" : "True");
-            Set(Registry.CurrentUser, AppKey + @"\" + name, "return_email", "alice@example.org");
-            Set(Registry.CurrentUser, AppKey + @"\" + name, "DownloadFolder", folder);
+            Set(Registry.CurrentUser, AppKey + name, "user_name", user);
+            Set(Registry.CurrentUser, AppKey + name, "WantFile", wantFile ? "True" : "False");
+            Set(Registry.CurrentUser, AppKey + name, "WantMail", wantFile ? "False" : "True");
+            Set(Registry.CurrentUser, AppKey + name, "return_email", "alice@example.org");
+            Set(Registry.CurrentUser, AppKey + name, "DownloadFolder", folder);
             return folder;
         }
 
