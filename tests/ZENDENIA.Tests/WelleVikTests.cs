@@ -1,0 +1,67 @@
+using System.IO;
+using System.IO.Compression;
+using System.Linq;
+using Xunit;
+
+namespace ZENDENIA.Tests
+{
+    // mono WelleVik.exe CONFIG FILE... with a validated user: no dialog, straight to the service
+    [Collection("service")]
+    public class WelleVikTests
+    {
+        readonly string folder;
+
+        public WelleVikTests(Service service)
+        {
+            Service.SetLocal("CSRS-PPPurl", service.Url);
+            Service.SetLocal("MaxSize", 300);
+            Service.SetUser("User", "ALICE");
+            Service.SetUser("Validated", "true");
+            folder = Service.SaveConfig("wv", "ALICE", true);
+        }
+
+        [Fact]
+        public void TwoRinexFilesAreZippedSentAndResultsSaved()
+        {
+            string log;
+            Assert.Equal(0, Service.Run("WelleVik.exe", "wv " + Service.Rinex("nrc1.19o") + " " + Service.Rinex("nrc2.19o"), out log));
+
+            string results = Directory.GetFiles(folder).Single();
+            Assert.Equal("nrc1_nrc1.zip_static_csrs.zip", Path.GetFileName(results));
+            string summary = ToZendeniaTests.Summary(results);
+            Assert.Contains("entry: nrc1.19o", summary);
+            Assert.Contains("entry: nrc2.19o", summary);
+        }
+
+        [Fact]
+        public void FiveFilesAreRefusedWhenResultsAreDownloaded()
+        {
+            string files = string.Join(" ", Enumerable.Range(1, 5).Select(i => Service.Rinex("site" + i + ".19o")));
+            string log;
+            Assert.Equal(-7, Service.Run("WelleVik.exe", "wv " + files, out log, "Too many files"));
+        }
+
+        [Fact]
+        public void ErrorAnswerShowsCommErrorAndGivesMinus3()
+        {
+            Service.SaveConfig("wv", "MALLORY", true);
+            string log;
+            Assert.Equal(-3, Service.Run("WelleVik.exe", "wv " + Service.Rinex("nrc1.19o"), out log, "Communication Error"));
+            Assert.Empty(Directory.GetFiles(folder));
+        }
+
+        [Fact]
+        public void ZipOverMaxSizeGivesMinus5()
+        {
+            string zip = Path.Combine(Path.GetTempPath(), "zendenia-tests", "big.zip");
+            File.Delete(zip);
+            using (ZipArchive archive = ZipFile.Open(zip, ZipArchiveMode.Create))
+            {
+                archive.CreateEntryFromFile(Service.Rinex("nrc1.19o"), "nrc1.19o");
+            }
+            Service.SetLocal("MaxSize", 0);
+            string log;
+            Assert.Equal(-5, Service.Run("WelleVik.exe", "wv " + zip, out log, "big.zip"));
+        }
+    }
+}
