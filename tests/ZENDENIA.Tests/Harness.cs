@@ -19,10 +19,14 @@ namespace ZENDENIA.Tests
         public readonly string Url;
         readonly Process process;
 
-        public Service()
+        public Service() : this("--blocked BOB")
+        {
+        }
+
+        internal Service(string options)
         {
             Url = "http://127.0.0.1:" + FreePort();
-            process = Start("ZendeniaService.exe", Url.Substring(Url.LastIndexOf(':') + 1) + " ALICE --blocked BOB");
+            process = Start("ZendeniaService.exe", Url.Substring(Url.LastIndexOf(':') + 1) + " ALICE " + options);
             for (int i = 0; i < 100; i++)
             {
                 try { new WebClient().DownloadString(Url + "/submit"); break; }

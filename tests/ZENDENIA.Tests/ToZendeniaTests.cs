@@ -64,6 +64,19 @@ namespace ZENDENIA.Tests
         }
 
         [Fact]
+        public void ResultsAreAwaitedWhileProcessing()
+        {
+            string folder = Service.SaveConfig("tz", "ALICE", true);
+            using (Service slow = new Service("--delay 1"))
+            {
+                string log;
+                Assert.Equal(0, Service.Run("ToZENDENIA.exe", "tz " + Service.Rinex("algo.19o") + " -v", out log));
+                Assert.Contains("Checking status", log);
+                Assert.Single(Directory.GetFiles(folder));
+            }
+        }
+
+        [Fact]
         public void ServiceDownGivesMinus2()
         {
             Service.SaveConfig("tz", "ALICE", true);

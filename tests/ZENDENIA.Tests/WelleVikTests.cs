@@ -42,6 +42,14 @@ namespace ZENDENIA.Tests
         }
 
         [Fact]
+        public void ServiceDownShowsMessageAndGivesMinus2()
+        {
+            Service.SetLocal("CSRS-PPPurl", "http://127.0.0.1:" + Service.FreePort());
+            string log;
+            Assert.Equal(-2, Service.Run("WelleVik.exe", "wv " + Service.Rinex("nrc1.19o"), out log, "Web service not available"));
+        }
+
+        [Fact]
         public void ErrorAnswerShowsCommErrorAndGivesMinus3()
         {
             Service.SaveConfig("wv", "MALLORY", true);
