@@ -32,6 +32,12 @@ namespace ZENDENIA.Tests
                 try { new WebClient().DownloadString(Url + "/submit"); break; }
                 catch (WebException) { Thread.Sleep(100); }
             }
+            Install();
+        }
+
+        // Points the programs at this service with the default size limit, as the installer would
+        public void Install()
+        {
             SetLocal("CSRS-PPPurl", Url);
             SetLocal("MaxSize", 300);
         }

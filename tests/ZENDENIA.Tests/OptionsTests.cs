@@ -2,7 +2,6 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Reflection;
-using System.Threading;
 using System.Windows.Forms;
 using Microsoft.Win32;
 using WelleVik;
@@ -14,12 +13,9 @@ namespace ZENDENIA.Tests
     [Collection("service")]
     public class OptionsTests
     {
-        readonly Service service;
-
         public OptionsTests(Service service)
         {
-            this.service = service;
-            Service.SetLocal("CSRS-PPPurl", service.Url);
+            service.Install();
             Service.SetUser("User", "");
             Service.SetUser("Validated", "false");
             Service.SetUser("LanguageID", 1033);

@@ -8,13 +8,9 @@ namespace ZENDENIA.Tests
     [Collection("service")]
     public class ToZendeniaTests
     {
-        readonly Service service;
-
         public ToZendeniaTests(Service service)
         {
-            this.service = service;
-            Service.SetLocal("CSRS-PPPurl", service.Url);
-            Service.SetLocal("MaxSize", 300);
+            service.Install();
         }
 
         public static string Summary(string zip)

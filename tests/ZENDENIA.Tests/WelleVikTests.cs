@@ -13,8 +13,7 @@ namespace ZENDENIA.Tests
 
         public WelleVikTests(Service service)
         {
-            Service.SetLocal("CSRS-PPPurl", service.Url);
-            Service.SetLocal("MaxSize", 300);
+            service.Install();
             Service.SetUser("User", "ALICE");
             Service.SetUser("Validated", "true");
             folder = Service.SaveConfig("wv", "ALICE", true);
