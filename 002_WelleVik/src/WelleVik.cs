@@ -288,7 +288,7 @@ namespace WelleVik
             if (!UseProxy) return null;
             return new WebProxy()
             {
-                Address = new Uri("https://" + ProxyAddr + ":" + ProxyPort),
+                Address = new Uri("http://" + ProxyAddr + ":" + ProxyPort),
                 Credentials = new NetworkCredential(ProxyUser, ProxyPw)
             };
         }

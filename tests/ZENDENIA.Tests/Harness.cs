@@ -1,8 +1,11 @@
 using System;
+using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
 using System.Net;
 using System.Net.Sockets;
+using System.Text;
 using System.Threading;
 using Microsoft.Win32;
 using Xunit;
@@ -35,11 +38,12 @@ namespace ZENDENIA.Tests
             Install();
         }
 
-        // Points the programs at this service with the default size limit, as the installer would
+        // Points the programs straight at this service with the default size limit
         public void Install()
         {
             SetLocal("CSRS-PPPurl", Url);
             SetLocal("MaxSize", 300);
+            SetUser("UseProxy", 0);
         }
 
         public void Dispose()
@@ -129,6 +133,69 @@ namespace ZENDENIA.Tests
             string path = Path.Combine(Path.GetTempPath(), "zendenia-tests", name);
             File.WriteAllText(path, text);
             return path;
+        }
+    }
+
+    // A forward proxy on a free loopback port: 407 until a request carries user and password, then the request goes on to the service.
+    // The programs name the service zendenia.test, so that .NET does not leave the proxy out for a loopback address.
+    public class ForwardProxy : IDisposable
+    {
+        public readonly int Port;
+        public readonly List<string> Passed = new List<string>(); // method and path of each request let through
+        readonly TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
+        readonly string credentials;
+
+        public ForwardProxy(Service service, string user, string password)
+        {
+            credentials = "Proxy-Authorization: Basic " + Convert.ToBase64String(Encoding.ASCII.GetBytes(user + ":" + password));
+            listener.Start();
+            Port = ((IPEndPoint)listener.LocalEndpoint).Port;
+            new Thread(() =>
+            {
+                try { while (true) { TcpClient c = listener.AcceptTcpClient(); new Thread(() => { try { Serve(c); } catch (Exception) { } }) { IsBackground = true }.Start(); } }
+                catch (SocketException) { }
+            }) { IsBackground = true }.Start();
+            Service.SetLocal("CSRS-PPPurl", service.Url.Replace("127.0.0.1", "zendenia.test"));
+        }
+
+        public void Dispose()
+        {
+            listener.Stop();
+        }
+
+        void Serve(TcpClient client)
+        {
+            using (client)
+            using (NetworkStream down = client.GetStream())
+            {
+                string[] lines;
+                while (true) // a refused request leaves the connection open for the next one, as proxies do
+                {
+                    StringBuilder head = new StringBuilder();
+                    for (int b; !head.ToString().EndsWith("\r\n\r\n"); head.Append((char)b))
+                        if ((b = down.ReadByte()) < 0) return;
+                    lines = head.ToString().TrimEnd().Split(new[] { "\r\n" }, StringSplitOptions.None);
+                    if (lines.Contains(credentials)) break;
+                    string length = lines.FirstOrDefault(l => l.StartsWith("Content-Length:"));
+                    if (length != null && !lines.Any(l => l.StartsWith("Expect:")))
+                        for (int n = int.Parse(length.Substring(15)); n > 0; n--) down.ReadByte();
+                    byte[] refused = Encoding.ASCII.GetBytes("HTTP/1.1 407 Proxy Authentication Required\r\nProxy-Authenticate: Basic realm=\"proxy\"\r\nContent-Length: 0\r\n\r\n");
+                    down.Write(refused, 0, refused.Length);
+                }
+                string[] request = lines[0].Split(' ');
+                Uri target = new Uri(request[1]);
+                lock (Passed) Passed.Add(request[0] + " " + target.PathAndQuery);
+                using (TcpClient server = new TcpClient("127.0.0.1", target.Port))
+                using (NetworkStream up = server.GetStream())
+                {
+                    byte[] sent = Encoding.ASCII.GetBytes(request[0] + " " + target.PathAndQuery + " HTTP/1.1\r\n"
+                        + string.Concat(lines.Skip(1).Where(l => !l.StartsWith("Proxy-") && !l.StartsWith("Connection:") && !l.StartsWith("Host:")).Select(l => l + "\r\n"))
+                        + "Host: 127.0.0.1:" + target.Port + "\r\nConnection: close\r\n\r\n");
+                    up.Write(sent, 0, sent.Length);
+                    new Thread(() => { try { down.CopyTo(up); } catch (Exception) { } }) { IsBackground = true }.Start();
+                    up.CopyTo(down);
+                }
+            }
         }
     }
 

@@ -13,8 +13,11 @@ namespace ZENDENIA.Tests
     [Collection("service")]
     public class OptionsTests
     {
+        readonly Service service;
+
         public OptionsTests(Service service)
         {
+            this.service = service;
             service.Install();
             Service.SetUser("User", "");
             Service.SetUser("Validated", "false");
@@ -132,27 +135,30 @@ namespace ZENDENIA.Tests
         }
 
         [Fact]
-        public void ProxyDialogValuesAreSavedWithOptions()
+        public void ProxySavedWithOptionsCarriesRequests()
         {
-            Options dlg = Open("default");
-            Get<TextBox>(dlg, "BoxUser").Text = "alice";
-            Get<TextBox>(dlg, "BoxEmail").Text = "alice@example.org";
-            Form proxy = WhileOpen(f =>
+            using (ForwardProxy forward = new ForwardProxy(service, "carol", "s3cret"))
             {
-                ((CheckBox)f.Controls["UseProxy"]).Checked = true;
-                f.Controls["BoxAddr"].Text = "127.0.0.1";
-                f.Controls["BoxPort"].Text = "3128";
-                f.Controls["BoxUser"].Text = "carol";
-                f.Controls["BoxPw"].Text = "s3cret";
-                ((Button)f.Controls["Ok"]).PerformClick();
-            }, () => Call(dlg, "Proxy_LinkClicked", null, null));
-            Assert.IsType<Proxy>(proxy);
-            Accept(dlg);
+                Options dlg = Open("default");
+                Get<TextBox>(dlg, "BoxUser").Text = "alice";
+                Get<TextBox>(dlg, "BoxEmail").Text = "alice@example.org";
+                Form proxy = WhileOpen(f =>
+                {
+                    ((CheckBox)f.Controls["UseProxy"]).Checked = true;
+                    f.Controls["BoxAddr"].Text = "127.0.0.1";
+                    f.Controls["BoxPort"].Text = forward.Port.ToString();
+                    f.Controls["BoxUser"].Text = "carol";
+                    f.Controls["BoxPw"].Text = "s3cret";
+                    ((Button)f.Controls["Ok"]).PerformClick();
+                }, () => Call(dlg, "Proxy_LinkClicked", null, null));
+                Assert.IsType<Proxy>(proxy);
+                Accept(dlg);
 
-            Call(typeof(WelleVik.Program), "LoadOptions");
-            Assert.True(WelleVik.Program.UseProxy);
-            Assert.Equal(new[] { "127.0.0.1", "3128", "carol", "s3cret" }, new[] { WelleVik.Program.ProxyAddr, WelleVik.Program.ProxyPort, WelleVik.Program.ProxyUser, WelleVik.Program.ProxyPw });
-            Service.SetUser("UseProxy", 0);
+                Call(typeof(WelleVik.Program), "LoadOptions");
+                forward.Passed.Clear();
+                Assert.Null(WhileOpen(f => f.Close(), () => WelleVik.Program.TestWebService())); // no "not available" box
+                Assert.Equal(new[] { "GET /submit" }, forward.Passed);
+            }
         }
 
         [Fact]

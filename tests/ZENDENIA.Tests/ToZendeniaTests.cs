@@ -8,8 +8,11 @@ namespace ZENDENIA.Tests
     [Collection("service")]
     public class ToZendeniaTests
     {
+        readonly Service service;
+
         public ToZendeniaTests(Service service)
         {
+            this.service = service;
             service.Install();
         }
 
@@ -100,9 +103,21 @@ namespace ZENDENIA.Tests
         }
 
         [Fact]
-        public void ProxyPasswordStoredByWelleVikReadsBack()
+        public void ProxySavedByWelleVikCarriesRequests()
         {
-            Assert.Equal("s3cret", ToZENDENIA.Program.Unprotect(WelleVik.Program.Protect("s3cret")));
+            string folder = Service.SaveConfig("tz", "ALICE", true);
+            using (ForwardProxy forward = new ForwardProxy(service, "carol", "s3cret"))
+            {
+                Service.SetUser("UseProxy", 1);
+                Service.SetUser("ProxyAddr", "127.0.0.1");
+                Service.SetUser("ProxyPort", forward.Port.ToString());
+                Service.SetUser("ProxyUser", "carol");
+                Service.SetUser("ProxyPw", WelleVik.Program.Protect("s3cret"));
+                string log;
+                Assert.Equal(0, Service.Run("ToZENDENIA.exe", "tz " + Service.Rinex("algo.19o"), out log));
+                Assert.Single(Directory.GetFiles(folder));
+                Assert.Contains("POST /submit", forward.Passed);
+            }
         }
     }
 }
