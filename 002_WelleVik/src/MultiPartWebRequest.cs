@@ -97,7 +97,8 @@ namespace WelleVik
                 long totalBytesRead = 0;
 
                 Program.UpdateIcon(string.Format(uploadStatus, 0));
-                FileStream fileStram = new FileStream(filepath, FileMode.Open, FileAccess.Read);
+                using (FileStream fileStram = new FileStream(filepath, FileMode.Open, FileAccess.Read))
+                {
 
                 while ((bytesRead = fileStram.Read(buffer, 0, buffer.Length)) != 0)
                 {
@@ -108,6 +109,7 @@ namespace WelleVik
                 }
 
                 fileStram.Close();
+                }
                 reqStram.Write(encoding.GetBytes(footer), 0, footer.Length);
                 reqStram.Close();
                 sent = true;

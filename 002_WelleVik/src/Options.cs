@@ -108,7 +108,7 @@ namespace WelleVik
             if (String.IsNullOrEmpty(key))
             {
                 MessageBox.Show(Program.ResourceText("NoKey"), Program.ResourceText("DownloadFailed"), MessageBoxButtons.OK, MessageBoxIcon.Error);
-                return false;
+                return Program.UserError(-4);
             }
 
             string processingMsg = Program.ResourceText("Processing") + " {2} {0} sec {1}";
@@ -117,7 +117,7 @@ namespace WelleVik
 
             string downloadURL = String.Format("{0}/results/file?id={1}&lang={2}", zendeniaURL, key, Program.Language);
 
-            Stream responseStream;
+            Stream responseStream = null;
 
         	DateTime started = DateTime.Now;
 
@@ -129,7 +129,7 @@ namespace WelleVik
 		            fileDownloader.Proxy = Program.GetProxy();
 	        		while (true)
 	        		{
-                        fileDownloader.Headers.Add("user-agent", "ZENDENIA Direct 2.0");
+                        fileDownloader.Headers["user-agent"] = "ZENDENIA Direct 2.0";
 		        		responseStream = fileDownloader.OpenRead(downloadURL);
 	        			if ("done".Equals( fileDownloader.ResponseHeaders["Status"].ToLower())) break;
 	        			responseStream.Close();
@@ -148,12 +148,13 @@ namespace WelleVik
                         {
                         	outputFilePath = Program.outputPath;
                         }
-			            else if (File.Exists(outputFilePath) && !Program.overWrite)
+			            if (File.Exists(outputFilePath) && !Program.overWrite)
 		                {
 		                    outputFilePath = RenameIfExist(outputFilePath, 1);
 		                }
 
-				        FileStream outputStream = File.Create(outputFilePath);
+				        using (FileStream outputStream = File.Create(outputFilePath))
+				        {
 
 		                int bufferSize = 4096;
 		                byte[] bytes = new byte[bufferSize];
@@ -166,14 +167,23 @@ namespace WelleVik
 		                }
 
 		                outputStream.Close();
+				        }
 		                responseStream.Close();
 		            }
+		            else responseStream.Close();
 					return true;
 		        }
-	            catch
+	            catch (WebException)
 	            {
+                    if (responseStream != null) responseStream.Close();
                     Program.UpdateIcon(String.Format(processingMsg, (int)(DateTime.Now.Subtract(started)).TotalSeconds, Program.ResourceText("ServerError"), fileName));
 	                Thread.Sleep(10000);
+	            }
+	            catch (Exception e)
+	            {
+                    if (responseStream != null) responseStream.Close();
+                    MessageBox.Show(e.Message, Program.ResourceText("DownloadFailed"), MessageBoxButtons.OK, MessageBoxIcon.Error);
+                    return Program.UserError(-4);
 	            }
 	        }
         }

@@ -66,7 +66,7 @@ namespace WelleVik
                 String arg = args[a];
                 if ("-quiet".Equals(arg)) quiet = true;
                 else if ("-overwrite".Equals(arg)) overWrite = true;
-                else if ("-o".Equals(arg)) outputPath = args[++a];
+                else if ("-o".Equals(arg)) outputPath = (a + 1 < args.Length) ? args[++a] : null;
                 else filesArgs.Add(arg);
             }
 
@@ -149,9 +149,12 @@ namespace WelleVik
                         }
                     }
                 }
-                catch
+                catch (Exception e)
                 {
-                    return false;
+                    MessageBox.Show(e.Message, name, MessageBoxButtons.OK, MessageBoxIcon.Error);
+                    File.Delete(tempZipPath);
+                    HideIcon();
+                    return UserError(-1);
                 }
                 source = new FileInfo(tempZipPath);
                 name = Path.GetFileNameWithoutExtension(name) + ".zip";
@@ -161,6 +164,8 @@ namespace WelleVik
             {
             	MessageBox.Show(String.Format(ResourceText((tempZipPath == null) ? 40 : 41), MaxSize), 
                 		source.Name, MessageBoxButtons.OK, MessageBoxIcon.Error);
+                if (tempZipPath != null) source.Delete();
+                HideIcon();
                 return UserError(-5);
             }
 

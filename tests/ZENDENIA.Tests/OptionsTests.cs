@@ -165,13 +165,14 @@ namespace ZENDENIA.Tests
         public void SystemMenuAboutOpensAboutBox()
         {
             Options dlg = Open("default");
-            Form about = WhileOpen(f => f.Close(), () =>
+            bool named = false; // the box is disposed once closed
+            Form about = WhileOpen(f => { named = f.Controls.Cast<Control>().Any(c => c.Text == "PelleRia TALNENIX"); f.Close(); }, () =>
             {
                 Message m = Message.Create(dlg.Handle, Options.WM_SYSCOMMAND, (IntPtr)Options.IDM_ABOUT, IntPtr.Zero);
                 Call(dlg, "WndProc", m);
             });
             Assert.IsType<AboutWelleVik>(about);
-            Assert.Contains(about.Controls.Cast<Control>(), c => c.Text == "PelleRia TALNENIX");
+            Assert.True(named);
         }
     }
 }

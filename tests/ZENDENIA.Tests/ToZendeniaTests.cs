@@ -39,7 +39,9 @@ namespace ZENDENIA.Tests
             Service.SaveConfig("tz", "ALICE", true);
             string site = Service.Rinex("algo.19o");
             string output = Path.Combine(Path.GetTempPath(), "zendenia-tests", "algo-results.zip");
+            string renamed = Path.Combine(Path.GetTempPath(), "zendenia-tests", "algo-results(1).zip");
             File.Delete(output);
+            File.Delete(renamed);
 
             string log;
             Assert.Equal(0, Service.Run("ToZENDENIA.exe", "tz " + site + " -o " + output + " -v", out log));
@@ -47,6 +49,20 @@ namespace ZENDENIA.Tests
             string summary = Summary(output);
             Assert.Contains("user_name: ALICE", summary);
             Assert.Contains("file: algo.19o (" + new FileInfo(site).Length + " bytes)", summary);
+
+            // an output file that is taken stays, unless -overwrite
+            Assert.Equal(0, Service.Run("ToZENDENIA.exe", "tz " + site + " -o " + output, out log));
+            Assert.Equal(summary, Summary(output));
+            Assert.Contains("user_name: ALICE", Summary(renamed));
+        }
+
+        [Fact]
+        public void FileAloneUsesDefaultConfiguration()
+        {
+            string folder = Service.SaveConfig("default", "ALICE", true);
+            string log;
+            Assert.Equal(0, Service.Run("ToZENDENIA.exe", Service.Rinex("algo.19o"), out log));
+            Assert.Single(Directory.GetFiles(folder));
         }
 
         [Fact]

@@ -33,6 +33,32 @@ namespace ZENDENIA.Tests
         }
 
         [Fact]
+        public void OutputTakenIsKeptAndResultsRenamed()
+        {
+            string output = Path.Combine(folder, "out.zip");
+            File.WriteAllText(output, "taken");
+            string log;
+            Assert.Equal(0, Service.Run("WelleVik.exe", "wv " + Service.Rinex("nrc1.19o") + " -o " + output, out log));
+            Assert.Equal("taken", File.ReadAllText(output));
+            Assert.Contains("file: nrc1.zip", ToZendeniaTests.Summary(Path.Combine(folder, "out(1).zip")));
+        }
+
+        [Fact]
+        public void MissingFileShowsMessageAndGivesMinus1()
+        {
+            string log;
+            Assert.Equal(-1, Service.Run("WelleVik.exe", "wv " + Service.Rinex("nrc1.19o") + ".gone", out log, "nrc1.19o.gone"));
+        }
+
+        [Fact]
+        public void MissingDownloadFolderShowsMessageAndGivesMinus4()
+        {
+            Directory.Delete(folder);
+            string log;
+            Assert.Equal(-4, Service.Run("WelleVik.exe", "wv " + Service.Rinex("nrc1.19o"), out log, "Download failed"));
+        }
+
+        [Fact]
         public void FiveFilesAreRefusedWhenResultsAreDownloaded()
         {
             string files = string.Join(" ", Enumerable.Range(1, 5).Select(i => Service.Rinex("site" + i + ".19o")));

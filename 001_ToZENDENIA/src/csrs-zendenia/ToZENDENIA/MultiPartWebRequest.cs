@@ -88,7 +88,8 @@ namespace ToZENDENIA
 
                 // Write file contents
                 byte[] buffer = new byte[4096];
-                FileStream fileStream = new FileStream(filepath, FileMode.Open, FileAccess.Read);
+                using (FileStream fileStream = new FileStream(filepath, FileMode.Open, FileAccess.Read))
+                {
                 long bytesWritten = 0;
                 int bytesRead;
                 long percent;
@@ -107,6 +108,7 @@ namespace ToZENDENIA
                     precedent = percent;
                 }
                 fileStream.Close();
+                }
 
                 // Write footer
                 rs.Write(footerBytes, 0, footerBytes.Length);

@@ -46,7 +46,7 @@ namespace ToZENDENIA
 
         public PPPmode(string name, string user, string email)
         {
-            Name = name;
+            Name = name ?? "default";
 
             User = (string)Reg.GetApp(Name, KeyUser, user) ;
             Email = (string)Reg.GetApp(Name, KeyEmail, email);
@@ -99,7 +99,7 @@ namespace ToZENDENIA
         {
             string path = string.Format("{0}/results/file?id={1}&lang={2}", zendeniaURL, key, Program.Language);
 
-            Stream response;
+            Stream response = null;
             DateTime startDate = DateTime.Now;
 
             if (Program.Verbose)
@@ -143,12 +143,13 @@ namespace ToZENDENIA
                           destination = Program.outputPath;
                     }
                     // If file already exist, rename it ...
-                    else if(File.Exists(destination) && !Program.overWrite)
+                    if(File.Exists(destination) && !Program.overWrite)
                     {
                           destination = RenameIfExist(destination, 1);
                     }
 
-                    FileStream fileStream = File.Create(destination);
+                    using (FileStream fileStream = File.Create(destination))
+                    {
                       int readCount;
                             byte[] buffer = new byte[4096];
     
@@ -158,6 +159,7 @@ namespace ToZENDENIA
                             }
 
                     fileStream.Close();
+                    }
                     response.Close();
 
                     if (Program.Verbose)
@@ -167,6 +169,7 @@ namespace ToZENDENIA
                 }
                 else
                 {
+                    response.Close();
                     if (Program.Verbose)
                     {
                         Console.Out.WriteLine("No file returned by CSRS-ZENDENIA!");
@@ -176,6 +179,10 @@ namespace ToZENDENIA
               }
             catch (Exception)
             {
+                if (response != null)
+                {
+                    response.Close();
+                }
                 if (Program.Verbose)
                 {
                     Console.Out.WriteLine("Failed!");

@@ -74,7 +74,7 @@ namespace ToZENDENIA
                 }
                else if ("-o".Equals(tmpPath))
                 {
-                    outputPath = args[++i];
+                    outputPath = (i + 1 < args.Length) ? args[++i] : null;
                     continue;
                 }
            

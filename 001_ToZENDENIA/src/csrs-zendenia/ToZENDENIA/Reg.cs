@@ -53,7 +53,9 @@ namespace ToZENDENIA
                 return defaultValue;
             }
 
-            return kSoft.GetValue(name, defaultValue);
+            object value = kSoft.GetValue(name, defaultValue);
+            kSoft.Close();
+            return value;
         }
 
         // Get Local Machine Key - ZENDENIA direct
@@ -64,12 +66,12 @@ namespace ToZENDENIA
         {
             try
             {
-                RegistryKey key = RegistryKey.OpenBaseKey(RegistryHive.LocalMachine,
-                    (reg32) ? RegistryView.Registry32 : RegistryView.Default);
-
-                RegistryKey subkey = key.OpenSubKey(APPkey);
-
-                return subkey.GetValue(name, null);
+                using (RegistryKey key = RegistryKey.OpenBaseKey(RegistryHive.LocalMachine,
+                    (reg32) ? RegistryView.Registry32 : RegistryView.Default))
+                using (RegistryKey subkey = key.OpenSubKey(APPkey))
+                {
+                    return subkey.GetValue(name, null);
+                }
             }
             catch
             {
@@ -99,9 +101,10 @@ namespace ToZENDENIA
         public static void Set(string subkey, string name, object value)
         {
             RegistryKey kSoft = Registry.CurrentUser;
-            kSoft = kSoft.CreateSubKey(CGSkey);
+            RegistryKey kParent = kSoft = kSoft.CreateSubKey(CGSkey);
             if (kSoft == null) { return; }
             kSoft = kSoft.CreateSubKey(subkey);
+            kParent.Close();
             if (kSoft == null) { return; }
             kSoft.SetValue(name, value);
             kSoft.Close();
@@ -112,11 +115,13 @@ namespace ToZENDENIA
         {
             object value = null;
             RegistryKey kSoft = Registry.CurrentUser;
-            kSoft = kSoft.OpenSubKey(CGSkey);
+            RegistryKey kParent = kSoft = kSoft.OpenSubKey(CGSkey);
             if (kSoft == null) { return defaultvalue; }
             kSoft = kSoft.OpenSubKey(subkey);
+            kParent.Close();
             if (kSoft == null) { return defaultvalue; }
             value = kSoft.GetValue(name, defaultvalue);
+            kSoft.Close();
 
             return value;
         }
@@ -125,9 +130,10 @@ namespace ToZENDENIA
         public static void SetApp(string subkey, string name, object value)
         {
             RegistryKey kSoft = Registry.CurrentUser;
-            kSoft = kSoft.CreateSubKey(APPkey); // we should already have this one ...
+            RegistryKey kParent = kSoft = kSoft.CreateSubKey(APPkey); // we should already have this one ...
             if (kSoft == null) { return; }
             kSoft = kSoft.CreateSubKey(subkey);
+            kParent.Close();
             if (kSoft == null) { return; }
             kSoft.SetValue(name, value);
             kSoft.Close();
@@ -138,11 +144,13 @@ namespace ToZENDENIA
         {
             object value = null;
             RegistryKey kSoft = Registry.CurrentUser;
-            kSoft = kSoft.OpenSubKey(APPkey);
+            RegistryKey kParent = kSoft = kSoft.OpenSubKey(APPkey);
             if (kSoft == null) { return defaultvalue; }
             kSoft = kSoft.OpenSubKey(subkey);
+            kParent.Close();
             if (kSoft == null) { return defaultvalue; }
             value = kSoft.GetValue(name, defaultvalue);
+            kSoft.Close();
 
             return value;
         }
@@ -153,7 +161,7 @@ namespace ToZENDENIA
             RegistryKey kSoft = Registry.CurrentUser;
             kSoft = kSoft.CreateSubKey(APPkey);
             if (kSoft == null) { return; }
-            kSoft.DeleteValue(name);
+            kSoft.DeleteValue(name, false);
             kSoft.Close();
         }
 
@@ -164,6 +172,7 @@ namespace ToZENDENIA
             RegistryKey kSoft = appKey.OpenSubKey(CGSkey, true);
             if (kSoft == null) { return; }
             kSoft.DeleteSubKey(subkey, false);
+            kSoft.Close();
         }
 
         // Get Local User Sub Key names
@@ -174,7 +183,9 @@ namespace ToZENDENIA
             if (kSoft == null) { return null; }
 
             // Sub Key names ...
-            return kSoft.GetSubKeyNames();
+            string[] names = kSoft.GetSubKeyNames();
+            kSoft.Close();
+            return names;
         }
 
         public static string[] GetAppSubKeys()
@@ -184,7 +195,9 @@ namespace ToZENDENIA
             if (kSoft == null) { return null; }
 
             // Sub Key names ...
-            return kSoft.GetSubKeyNames();
+            string[] names = kSoft.GetSubKeyNames();
+            kSoft.Close();
+            return names;
         }
 
         // https://msdn.microsoft.com/fr-fr/library/microsoft.win32.registrykey.opensubkey(v=vs.110).aspx
@@ -195,12 +208,13 @@ namespace ToZENDENIA
             eRegistryRights lRegistryRights = eRegistryRights.ReadKey;
             if (pWriteable) lRegistryRights = eRegistryRights.WriteKey;
             IntPtr lHandle;
-            if (RegOpenKeyEx(GetRegistryKeyHandle(pParentKey), pSubKeyName, 0, (int)lRegistryRights | (int)pOptions, out lHandle) != 0)
+            int lResult = RegOpenKeyEx(GetRegistryKeyHandle(pParentKey), pSubKeyName, 0, (int)lRegistryRights | (int)pOptions, out lHandle);
+            if (lResult != 0)
             {
-                Win32Exception lWin32Exception = new Win32Exception();
+                Win32Exception lWin32Exception = new Win32Exception(lResult);
                 throw new Exception("OpenSubKey: Exception encountered opening key", lWin32Exception);
             }
-            return PointerToRegistryKey(lHandle, pWriteable, false);
+            return PointerToRegistryKey(lHandle, pWriteable, true);
         }
         private static IntPtr GetRegistryKeyHandle(RegistryKey pRegisteryKey)
         {
@@ -216,14 +230,14 @@ namespace ToZENDENIA
             BindingFlags lBindingFlags = BindingFlags.Instance | BindingFlags.NonPublic;
             Type lSafeRegistryHandleType = typeof(SafeHandleZeroOrMinusOneIsInvalid).Assembly.GetType("Microsoft.Win32.SafeHandles.SafeRegistryHandle");
             Type[] lSafeRegistryHandleConstructorTypes = new Type[] { typeof(IntPtr), typeof(Boolean) };
-            ConstructorInfo lSafeRegistryHandleConstructorInfo = lSafeRegistryHandleType.GetConstructor(lBindingFlags, null, lSafeRegistryHandleConstructorTypes, null);
+            ConstructorInfo lSafeRegistryHandleConstructorInfo = lSafeRegistryHandleType.GetConstructor(lBindingFlags | BindingFlags.Public, null, lSafeRegistryHandleConstructorTypes, null);
             Object lSafeHandle = lSafeRegistryHandleConstructorInfo.Invoke(new Object[] { hKey, pOwnsHandle });
 
             // Create a new Registry key using the private constructor using the Safe registry handle.
             Type lRegistryKeyType = typeof(Microsoft.Win32.RegistryKey);
-            Type[] lRegistryKeyConstructorTypes = new Type[] { lSafeRegistryHandleType, typeof(Boolean) };
+            Type[] lRegistryKeyConstructorTypes = new Type[] { lSafeRegistryHandleType, typeof(Boolean), typeof(RegistryView) };
             ConstructorInfo lRegistryKeyConstructorInfo = lRegistryKeyType.GetConstructor(lBindingFlags, null, lRegistryKeyConstructorTypes, null);
-            return (Microsoft.Win32.RegistryKey)lRegistryKeyConstructorInfo.Invoke(new Object[] { lSafeHandle, pWritable });
+            return (Microsoft.Win32.RegistryKey)lRegistryKeyConstructorInfo.Invoke(new Object[] { lSafeHandle, pWritable, RegistryView.Default });
         }
     }
 }

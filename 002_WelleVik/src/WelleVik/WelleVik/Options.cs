@@ -363,7 +363,7 @@ namespace WelleVik
             else
             {
                 string Link = "ZENDENIA direct (" + Name + ")";
-                string shortcutPath = desktopPath + "\\" + Link + ".lnk";
+                string shortcutPath = desktopPath + "\\" + String.Join("_", Link.Split(Path.GetInvalidFileNameChars())) + ".lnk";
                 WshShell shell = new WshShellClass();
                 IWshShortcut shortcut;
                 shortcut = (IWshShortcut)shell.CreateShortcut(shortcutPath);
@@ -471,6 +471,7 @@ namespace WelleVik
             {
             WelleVik.Proxy p = new Proxy();
             p.ShowDialog();
+            p.Dispose();
             }
 
         private void SetDownloadFile(bool isDownload)
@@ -527,6 +528,7 @@ namespace WelleVik
                 {
                     AboutWelleVik frm = new AboutWelleVik();
                     frm.ShowDialog();
+                    frm.Dispose();
                     return;
                 }
             }

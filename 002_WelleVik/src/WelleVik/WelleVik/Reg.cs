@@ -51,7 +51,9 @@ public class Reg
 		RegistryKey RK=Registry.CurrentUser;
 		RK=RK.OpenSubKey(APPkey);
 		if(RK==null)return defaultValue;
-		return  RK.GetValue(name, defaultValue);
+		object value = RK.GetValue(name, defaultValue);
+		RK.Close();
+		return value;
 	}
 
 	public static object GetLocalOld(string name, object defaultValue)
@@ -70,9 +72,10 @@ public class Reg
     {
 		 try 
 	    {
-         return RegistryKey.OpenBaseKey(RegistryHive.LocalMachine,
-			 reg32 ? RegistryView.Registry32 : RegistryView.Default)
-			 .OpenSubKey(APPkey).GetValue(name, null);             
+         using (RegistryKey RK = RegistryKey.OpenBaseKey(RegistryHive.LocalMachine,
+			 reg32 ? RegistryView.Registry32 : RegistryView.Default))
+		 using (RegistryKey SK = RK.OpenSubKey(APPkey))
+			 return SK.GetValue(name, null);
         }
         catch
 	    {
@@ -90,9 +93,10 @@ public class Reg
 	public static void Set(string subkey, string name, Object value)
     {
 		RegistryKey RK=Registry.CurrentUser;
-		RK=RK.CreateSubKey(CGSkey);
+		RegistryKey parent=RK=RK.CreateSubKey(CGSkey);
 		if(RK==null)return;
 		RK=RK.CreateSubKey(subkey);
+		parent.Close();
 		if(RK==null)return;
         RK.SetValue(name, value);
         RK.Close();
@@ -101,20 +105,24 @@ public class Reg
     public static object Get(string subkey, string name, object defaultvalue)
     {
 		RegistryKey RK=Registry.CurrentUser;
-		RK=RK.OpenSubKey(CGSkey);
+		RegistryKey parent=RK=RK.OpenSubKey(CGSkey);
 		if(RK==null)return defaultvalue;
 		RK=RK.OpenSubKey(subkey);
+		parent.Close();
 		if(RK==null)return defaultvalue;
-		return RK.GetValue(name, defaultvalue);
+		object value = RK.GetValue(name, defaultvalue);
+		RK.Close();
+		return value;
 	}
 
 	
     public static void SetApp(string subkey, string name, Object value)
     {
 		RegistryKey RK=Registry.CurrentUser;
-		RK=RK.CreateSubKey(APPkey);
+		RegistryKey parent=RK=RK.CreateSubKey(APPkey);
 		if(RK==null)return;
 		RK=RK.CreateSubKey(subkey);
+		parent.Close();
 		if(RK==null)return;
         RK.SetValue(name, value);
         RK.Close();
@@ -123,11 +131,14 @@ public class Reg
     public static object GetApp(string subkey, string name, object defaultvalue)
     {
 		RegistryKey RK=Registry.CurrentUser;
-		RK=RK.OpenSubKey(APPkey);
+		RegistryKey parent=RK=RK.OpenSubKey(APPkey);
 		if(RK==null)return defaultvalue;
 		RK=RK.OpenSubKey(subkey);
+		parent.Close();
 		if(RK==null)return defaultvalue;
-		return RK.GetValue(name, defaultvalue);
+		object value = RK.GetValue(name, defaultvalue);
+		RK.Close();
+		return value;
 	}
 	
 
@@ -136,7 +147,7 @@ public class Reg
 		RegistryKey RK=Registry.CurrentUser;
 		RK=RK.CreateSubKey(APPkey);
 		if(RK==null)return;
-        RK.DeleteValue(name);
+        RK.DeleteValue(name, false);
         RK.Close();
     }
 	
@@ -146,6 +157,7 @@ public class Reg
 		RK=RK.OpenSubKey(CGSkey,true);
 		if(RK==null)return;
         RK.DeleteSubKey(subkey, false);
+        RK.Close();
     }
 	
 	 public static string[] GetSubKeys()
@@ -153,7 +165,9 @@ public class Reg
 		RegistryKey RK=Registry.CurrentUser;
 		RK=RK.OpenSubKey(CGSkey);
 		if(RK==null)return null;
-		return RK.GetSubKeyNames();
+		string[] names = RK.GetSubKeyNames();
+		RK.Close();
+		return names;
 	}
 	
 	 public static string[] GetAppSubKeys()
@@ -161,7 +175,9 @@ public class Reg
 		RegistryKey RK=Registry.CurrentUser;
 		RK=RK.OpenSubKey(APPkey);
 		if(RK==null)return null;
-		return RK.GetSubKeyNames();
+		string[] names = RK.GetSubKeyNames();
+		RK.Close();
+		return names;
 	}
 
 
@@ -190,11 +206,11 @@ public class Reg
             out lResultSubKey);
         if (lResult != 0)
         {
-			System.ComponentModel.Win32Exception win32Exception = new System.ComponentModel.Win32Exception();
+			System.ComponentModel.Win32Exception win32Exception = new System.ComponentModel.Win32Exception(lResult);
             throw new Exception(
             	"OpenSubKey: Exception encountered opening key", win32Exception);
         }
-        return PointerToRegistryKey(lResultSubKey, pWriteable, false);
+        return PointerToRegistryKey(lResultSubKey, pWriteable, true);
     }
 
 	private static IntPtr GetRegistryKeyHandle(RegistryKey pRegisteryKey)
@@ -227,7 +243,7 @@ public class Reg
 
 		System.Reflection.ConstructorInfo safeRegistryHandleConstructor =
 			safeRegistryHandleType.GetConstructor(
-				privateConstructors,
+				privateConstructors | BindingFlags.Public,
 				null, // Binder
 				safeRegistryHandleConstructorTypes,
 				null); // ParameterModifier[]
@@ -241,7 +257,8 @@ public class Reg
 		Type[] registryKeyConstructorTypes = new Type[]
                 {
 					safeRegistryHandleType,
-                    typeof(bool)
+                    typeof(bool),
+					typeof(RegistryView)
 					};
 		System.Reflection.ConstructorInfo registryKeyConstructor =
 			registryKeyType.GetConstructor(
@@ -250,7 +267,7 @@ public class Reg
 				registryKeyConstructorTypes,
 				null); // ParameterModifier[]
 		RegistryKey result = (Microsoft.Win32.RegistryKey)registryKeyConstructor.Invoke(
-			new Object[] { safeHandle, pWritable });
+			new Object[] { safeHandle, pWritable, RegistryView.Default });
 		return result;
 	}
 }
