@@ -170,20 +170,21 @@ namespace WelleVik
 				        }
 		                responseStream.Close();
 		            }
-		            else responseStream.Close();
 					return true;
 		        }
 	            catch (WebException)
 	            {
-                    if (responseStream != null) responseStream.Close();
                     Program.UpdateIcon(String.Format(processingMsg, (int)(DateTime.Now.Subtract(started)).TotalSeconds, Program.ResourceText("ServerError"), fileName));
 	                Thread.Sleep(10000);
 	            }
 	            catch (Exception e)
 	            {
-                    if (responseStream != null) responseStream.Close();
                     MessageBox.Show(e.Message, Program.ResourceText("DownloadFailed"), MessageBoxButtons.OK, MessageBoxIcon.Error);
                     return Program.UserError(-4);
+	            }
+	            finally
+	            {
+                    if (responseStream != null) responseStream.Close();
 	            }
 	        }
         }

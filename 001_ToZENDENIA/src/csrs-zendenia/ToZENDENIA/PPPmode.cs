@@ -169,7 +169,6 @@ namespace ToZENDENIA
                 }
                 else
                 {
-                    response.Close();
                     if (Program.Verbose)
                     {
                         Console.Out.WriteLine("No file returned by CSRS-ZENDENIA!");
@@ -179,15 +178,18 @@ namespace ToZENDENIA
               }
             catch (Exception)
             {
-                if (response != null)
-                {
-                    response.Close();
-                }
                 if (Program.Verbose)
                 {
                     Console.Out.WriteLine("Failed!");
                 }
                 Program.errCode = -4;
+            }
+            finally
+            {
+                if (response != null)
+                {
+                    response.Close();
+                }
             }
         }
 
