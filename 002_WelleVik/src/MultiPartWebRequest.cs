@@ -86,7 +86,8 @@ namespace WelleVik
 
             try
             {
-                Stream reqStram = c.GetRequestStream();
+                using (Stream reqStram = c.GetRequestStream())
+                {
 
                 reqStram.Write(headerBytes, 0, headerBytes.Length);
                 reqStram.Flush();
@@ -112,6 +113,7 @@ namespace WelleVik
                 }
                 reqStram.Write(encoding.GetBytes(footer), 0, footer.Length);
                 reqStram.Close();
+                }
                 sent = true;
 
                 c.Timeout = 1000 * 10; // 10sec

@@ -80,7 +80,8 @@ namespace ToZENDENIA
             try
             {
                 // Get rquest stream
-                Stream rs = httpWRequest.GetRequestStream();
+                using (Stream rs = httpWRequest.GetRequestStream())
+                {
 
                 // Write header
                 rs.Write(headerBytes, 0, headerBytes.Length);
@@ -113,6 +114,7 @@ namespace ToZENDENIA
                 // Write footer
                 rs.Write(footerBytes, 0, footerBytes.Length);
                 rs.Close();
+                }
 
                 uploaded = true;
 
