@@ -69,10 +69,10 @@ namespace ToZENDENIA
             
             // Get file length, and set content length of web request
 
-            long len = (new FileInfo(filepath)).Length;
+            long len = new FileInfo(filepath).Length;
             byte[] headerBytes = encoding.GetBytes(header);
             byte[] footerBytes = encoding.GetBytes(footer);
-            httpWRequest.ContentLength = (headerBytes.Length + (len) + (footerBytes.Length));
+            httpWRequest.ContentLength = headerBytes.Length + len + footerBytes.Length;
 
             bool uploaded = false;
             string result = "";
@@ -94,7 +94,7 @@ namespace ToZENDENIA
                 long bytesWritten = 0;
                 int bytesRead;
                 long percent;
-                long precedent = -1;
+                long previousPercent = -1;
                 while((bytesRead = fileStream.Read(buffer, 0, buffer.Length)) != 0)
                 {
                     rs.Write(buffer, 0, bytesRead);
@@ -102,11 +102,11 @@ namespace ToZENDENIA
 
                     bytesWritten += bytesRead;
                     percent = bytesWritten * 100 / len;
-                    if (Program.Verbose && ((percent % 10) == 0) && (percent != precedent))
+                    if (Program.Verbose && ((percent % 10) == 0) && (percent != previousPercent))
                     {
                         Console.Out.WriteLine("Upload {0}%", percent);
                     }
-                    precedent = percent;
+                    previousPercent = percent;
                 }
                 fileStream.Close();
                 }

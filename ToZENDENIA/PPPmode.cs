@@ -135,8 +135,8 @@ namespace ToZENDENIA
 
                 if (!string.IsNullOrEmpty(wc.ResponseHeaders["Content-Disposition"]))
                 {
-                    string tmp = Path.GetFileName(wc.ResponseHeaders["Content-Disposition"].Substring(wc.ResponseHeaders["Content-Disposition"].IndexOf("filename=") + 9).Replace("\"", ""));
-                    string destination = Path.Combine(DownloadFolder, Path.GetFileNameWithoutExtension(fileName) + "_" + tmp);
+                    string serverFileName = Path.GetFileName(wc.ResponseHeaders["Content-Disposition"].Substring(wc.ResponseHeaders["Content-Disposition"].IndexOf("filename=") + 9).Replace("\"", ""));
+                    string destination = Path.Combine(DownloadFolder, Path.GetFileNameWithoutExtension(fileName) + "_" + serverFileName);
 
                     if (!string.IsNullOrEmpty(Program.outputPath))
                     {

@@ -60,31 +60,31 @@ namespace ToZENDENIA
             LoadOptions();// Reads Options from regsitry entires (language, user name, ...)
 
             string filePath = "";
-            string tmpPath;
+            string arg;
             string configName = args.Length > 1 ? args[0] : null;
 
             for (int i = 0; i < args.Length; i++)
             {
-                tmpPath = args[i];
+                arg = args[i];
 
-                if ("-overwrite".Equals(tmpPath))
+                if ("-overwrite".Equals(arg))
                 {
                     overWrite = true;
                     continue;
                 }
-               else if ("-o".Equals(tmpPath))
+               else if ("-o".Equals(arg))
                 {
                     outputPath = (i + 1 < args.Length) ? args[++i] : null;
                     continue;
                 }
            
-                if ("-v".Equals(tmpPath))
+                if ("-v".Equals(arg))
                 {
                     Verbose = true;
                     continue;
                 }
 
-                if ("-h".Equals(tmpPath)) // Print help
+                if ("-h".Equals(arg)) // Print help
                 {
                     Console.Out.WriteLine("# ------------------------- ToZENDENIA.exe, version 1.0.0 ------------------------- #\n");
                     Console.Out.WriteLine("ToZENDENIA.exe uses the configuration of an installation of ZENDENIA direct to submit\n\tRINEX files to CSRS-ZENDENIA\n");
@@ -102,7 +102,7 @@ namespace ToZENDENIA
                     Console.Out.WriteLine("\n# - For questions, contact geodesy.support@service.example - #");
                     return 0;
                 }
-                else filePath = tmpPath;    
+                else filePath = arg;    
             }
 
             if (Verbose)
@@ -232,7 +232,7 @@ namespace ToZENDENIA
 
                 WebClient wc = new WebClient() { Proxy = Program.GetProxy() };
 
-                response = (wc).DownloadString(zendeniaURL + path);
+                response = wc.DownloadString(zendeniaURL + path);
             }
             catch (WebException)
             {

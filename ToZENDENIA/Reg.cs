@@ -168,8 +168,8 @@ namespace ToZENDENIA
         // Delete Local User Key - Sub Key
         public static void DeleteSubKey(string subkey)
         {
-            RegistryKey appKey = Registry.CurrentUser;
-            RegistryKey kSoft = appKey.OpenSubKey(CGSkey, true);
+            RegistryKey userKey = Registry.CurrentUser;
+            RegistryKey kSoft = userKey.OpenSubKey(CGSkey, true);
             if (kSoft == null) { return; }
             kSoft.DeleteSubKey(subkey, false);
             kSoft.Close();
@@ -178,8 +178,8 @@ namespace ToZENDENIA
         // Get Local User Sub Key names
         public static string[] GetSubKeys()
         {
-            RegistryKey appKey = Registry.CurrentUser;
-            RegistryKey kSoft = appKey.OpenSubKey(CGSkey, false);
+            RegistryKey userKey = Registry.CurrentUser;
+            RegistryKey kSoft = userKey.OpenSubKey(CGSkey, false);
             if (kSoft == null) { return null; }
 
             // Sub Key names ...
@@ -190,8 +190,8 @@ namespace ToZENDENIA
 
         public static string[] GetAppSubKeys()
         {
-            RegistryKey appKey = Registry.CurrentUser;
-            RegistryKey kSoft = appKey.OpenSubKey(APPkey, false);
+            RegistryKey userKey = Registry.CurrentUser;
+            RegistryKey kSoft = userKey.OpenSubKey(APPkey, false);
             if (kSoft == null) { return null; }
 
             // Sub Key names ...
@@ -221,7 +221,6 @@ namespace ToZENDENIA
             Type lType = Type.GetType("Microsoft.Win32.RegistryKey");
             FieldInfo lFieldInfo = lType.GetField("hkey", BindingFlags.NonPublic | BindingFlags.Instance);
             SafeHandle lSafeHandle = (SafeHandle)lFieldInfo.GetValue(pRegisteryKey);
-            lSafeHandle.DangerousGetHandle();
             return lSafeHandle.DangerousGetHandle();
         }
         private static RegistryKey PointerToRegistryKey(IntPtr hKey, bool pWritable, bool pOwnsHandle)
