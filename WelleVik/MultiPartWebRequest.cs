@@ -64,19 +64,19 @@ namespace WelleVik
              ServicePointManager.UseNagleAlgorithm = false;
 
             Program.UpdateIcon(Program.ResourceText("Contacting"));
-            HttpWebRequest c = (HttpWebRequest)WebRequest.Create(url + "/submit");
-            c.Proxy = Program.GetProxy();
-            c.Method = "POST";
-            c.Accept = "text/plain";
-            c.ServicePoint.Expect100Continue = false;
-            c.ContentType = "multipart/form-data; boundary=" + boundary;
-            c.UserAgent = userAgent;
-            c.Timeout = 1000 * 60 * 10; // 10 min
-            c.CookieContainer = new CookieContainer();
+            HttpWebRequest request = (HttpWebRequest)WebRequest.Create(url + "/submit");
+            request.Proxy = Program.GetProxy();
+            request.Method = "POST";
+            request.Accept = "text/plain";
+            request.ServicePoint.Expect100Continue = false;
+            request.ContentType = "multipart/form-data; boundary=" + boundary;
+            request.UserAgent = userAgent;
+            request.Timeout = 1000 * 60 * 10; // 10 min
+            request.CookieContainer = new CookieContainer();
 
             long fileLength = new FileInfo(filepath).Length;
             byte[] headerBytes = encoding.GetBytes(header);
-            c.ContentLength = headerBytes.Length + fileLength + footer.Length;
+            request.ContentLength = headerBytes.Length + fileLength + footer.Length;
 
             bool sent = false;
             string result = "Empty";
@@ -86,11 +86,11 @@ namespace WelleVik
 
             try
             {
-                using (Stream reqStram = c.GetRequestStream())
+                using (Stream requestStream = request.GetRequestStream())
                 {
 
-                reqStram.Write(headerBytes, 0, headerBytes.Length);
-                reqStram.Flush();
+                requestStream.Write(headerBytes, 0, headerBytes.Length);
+                requestStream.Flush();
 
                 byte[] buffer = new byte[4096];
                 int bytesRead = 0;
@@ -98,30 +98,30 @@ namespace WelleVik
                 long totalBytesRead = 0;
 
                 Program.UpdateIcon(string.Format(uploadStatus, 0));
-                using (FileStream fileStram = new FileStream(filepath, FileMode.Open, FileAccess.Read))
+                using (FileStream fileStream = new FileStream(filepath, FileMode.Open, FileAccess.Read))
                 {
 
-                while ((bytesRead = fileStram.Read(buffer, 0, buffer.Length)) != 0)
+                while ((bytesRead = fileStream.Read(buffer, 0, buffer.Length)) != 0)
                 {
-                    reqStram.Write(buffer, 0, bytesRead);
-                    reqStram.Flush();
+                    requestStream.Write(buffer, 0, bytesRead);
+                    requestStream.Flush();
                     totalBytesRead += bytesRead;
                     Program.UpdateIcon(string.Format(uploadStatus, (int)((totalBytesRead * 100) / fileLength)));
                 }
 
-                fileStram.Close();
+                fileStream.Close();
                 }
-                reqStram.Write(encoding.GetBytes(footer), 0, footer.Length);
-                reqStram.Close();
+                requestStream.Write(encoding.GetBytes(footer), 0, footer.Length);
+                requestStream.Close();
                 }
                 sent = true;
 
-                c.Timeout = 1000 * 10; // 10sec
+                request.Timeout = 1000 * 10; // 10sec
 
 
                 // Get the response
 
-                HttpWebResponse res = (HttpWebResponse)c.GetResponse();
+                HttpWebResponse res = (HttpWebResponse)request.GetResponse();
                 StreamReader sr = new StreamReader(res.GetResponseStream(), System.Text.Encoding.UTF8);
 
                 jobKey = result = sr.ReadToEnd();
@@ -129,13 +129,13 @@ namespace WelleVik
                 sr.Close();
                 res.Close();
 
-                c.KeepAlive = false;
+                request.KeepAlive = false;
 
                 if (result.Contains("ERROR [002]"))
                 {
                     MessageBox.Show(Program.ResourceText("BlockUser"));
                 }
-                else if (!result.ToLower().Contains("Error".ToLower()) && !result.ToLower().Contains("Erreur".ToLower()) )
+                else if (!result.ToLower().Contains("error") && !result.ToLower().Contains("erreur") )
                     {
                     return true;
                      }

@@ -250,15 +250,13 @@ namespace WelleVik
 
             // save mode
             string mode = BoxConfiguration.Text;
-                {
-                if (mode == Def[1])    // in french
-                    mode = Def[0];   // not french
-                }
+            if (mode == Def[1])    // in french
+                mode = Def[0];   // not french
 
             if (Program.Names != null)
-                foreach (string param in Program.Names)
+                foreach (string name in Program.Names)
                     {
-                    if (param == mode)
+                    if (name == mode)
                         {
                         if (MessageBox.Show(Program.ResourceText(9), BoxConfiguration.Text, MessageBoxButtons.YesNo, MessageBoxIcon.Warning) == DialogResult.No)
                             return;
@@ -444,16 +442,16 @@ namespace WelleVik
                 Assembly.GetExecutingAssembly(), typeof(AssemblyTitleAttribute));
 
             // use it to set the title of this form.
-            Text = ata.Title.ToString() + " " + Application.ProductVersion;
+            Text = ata.Title + " " + Application.ProductVersion;
 
-            Size reg = Properties.Settings.Default.MySize;
-            if (reg.Height >= MinimumSize.Height)
+            Size savedSize = Properties.Settings.Default.MySize;
+            if (savedSize.Height >= MinimumSize.Height)
             {
                 foreach (Screen s in Screen.AllScreens)
                     if (s.WorkingArea.Contains(Properties.Settings.Default.MyLoc))
                     {
                         Location = Properties.Settings.Default.MyLoc;
-                        Size = reg;
+                        Size = savedSize;
                         break;
                     }
             }

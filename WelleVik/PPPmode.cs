@@ -140,10 +140,10 @@ namespace WelleVik
 	                //Get the real name of the downloaded file
 		            if (!String.IsNullOrEmpty(fileDownloader.ResponseHeaders["Content-Disposition"]))
 		            {
-			            string inputFileName = fileDownloader.ResponseHeaders["Content-Disposition"].Substring(fileDownloader.ResponseHeaders["Content-Disposition"].IndexOf("filename=") + 9).Replace("\"", "");
-			            inputFileName = Path.GetFileName(inputFileName.Replace('/', '\\'));
+			            string serverFileName = fileDownloader.ResponseHeaders["Content-Disposition"].Substring(fileDownloader.ResponseHeaders["Content-Disposition"].IndexOf("filename=") + 9).Replace("\"", "");
+			            serverFileName = Path.GetFileName(serverFileName.Replace('/', '\\'));
 
-			            string outputFilePath = Path.Combine(DownloadFolder, Path.GetFileNameWithoutExtension(fileName) + "_" + inputFileName);
+			            string outputFilePath = Path.Combine(DownloadFolder, Path.GetFileNameWithoutExtension(fileName) + "_" + serverFileName);
 			            if (!String.IsNullOrEmpty(Program.outputPath)) // from cmd line with -o
                         {
                         	outputFilePath = Program.outputPath;
@@ -159,10 +159,8 @@ namespace WelleVik
 		                int bufferSize = 4096;
 		                byte[] bytes = new byte[bufferSize];
 		                int bytesRead = 0;
-		                int totalRead = 0;
 		                while ((bytesRead = responseStream.Read(bytes, 0, bytes.Length)) != 0)
 	                    {
-		                    totalRead += bytesRead;
 		                    outputStream.Write(bytes, 0, bytesRead);
 		                }
 
@@ -191,8 +189,8 @@ namespace WelleVik
 
         public String RenameIfExist(String path, int index)
         {
-            String newPname = String.Format("{0}({1}){2}", Path.GetFileNameWithoutExtension(path), index, Path.GetExtension(path));
-            String newpath = Path.Combine(Path.GetDirectoryName(path), newPname);
+            String newName = String.Format("{0}({1}){2}", Path.GetFileNameWithoutExtension(path), index, Path.GetExtension(path));
+            String newpath = Path.Combine(Path.GetDirectoryName(path), newName);
             if (File.Exists(newpath)) newpath = RenameIfExist(path, index + 1);
             return newpath;
         }

@@ -6,7 +6,7 @@ namespace WelleVik {
 public class TaskBar:Form
 {
 	static TaskBar endForm;
-	static System.Windows.Forms.Timer T;
+	static System.Windows.Forms.Timer fadeTimer;
     private System.ComponentModel.IContainer components;
 	private System.Windows.Forms.Label EndMessage;
 	public System.Windows.Forms.NotifyIcon notifyIcon1;
@@ -29,17 +29,17 @@ public class TaskBar:Form
           endForm.Opacity-=0.025;
           if(endForm.Opacity<0.25)
           {
-			T.Stop();
+			fadeTimer.Stop();
           	endForm.Dispose();
            }
      }
 
 	void EndForm_Shown(object sender, System.EventArgs e)
 	{
-        T = new System.Windows.Forms.Timer();
-        T.Tick += new EventHandler(MyTimerEvent);
-        T.Interval = 1000; // 1000 ms = 1 s
-        T.Start();
+        fadeTimer = new System.Windows.Forms.Timer();
+        fadeTimer.Tick += new EventHandler(MyTimerEvent);
+        fadeTimer.Interval = 1000; // 1000 ms = 1 s
+        fadeTimer.Start();
 	}
 
 	protected override void Dispose( bool disposing )

@@ -112,9 +112,9 @@ namespace WelleVik
                 FileInfo fi = new FileInfo(file);
                 if (fi.Extension.ToUpper() == ".ZIP")
                 {
-                    using (var stream = ZipFile.Open(file, ZipArchiveMode.Read))
+                    using (var archive = ZipFile.Open(file, ZipArchiveMode.Read))
                     {
-                        foreach(ZipArchiveEntry entry in stream.Entries)
+                        foreach(ZipArchiveEntry entry in archive.Entries)
                         {
                             if(!String.IsNullOrEmpty(entry.Name)) nbr++;
                         }
@@ -141,11 +141,11 @@ namespace WelleVik
 
                 try
                 {
-                    using (var stream = ZipFile.Open(tempZipPath, ZipArchiveMode.Update))
+                    using (var archive = ZipFile.Open(tempZipPath, ZipArchiveMode.Update))
                     {
                         foreach (string file in files)
                         {
-                            stream.CreateEntryFromFile(file, Path.GetFileName(file));
+                            archive.CreateEntryFromFile(file, Path.GetFileName(file));
                         }
                     }
                 }
@@ -186,8 +186,8 @@ namespace WelleVik
         public static Boolean TestWebService()
         {
             // test path
-            string param = WSrequest("/submit");
-            if (!"error".Equals(param)) return true;
+            string response = WSrequest("/submit");
+            if (!"error".Equals(response)) return true;
 
         	MessageBox.Show(Program.ResourceText("WSfailed"), Program.ResourceText("WSfailedTitle"), MessageBoxButtons.OK, MessageBoxIcon.Error);
             return false;
@@ -274,10 +274,10 @@ namespace WelleVik
             	ServicePointManager.Expect100Continue = true;
             	ServicePointManager.SecurityProtocol = SecurityProtocolType.Tls12;
             	
-                using (WebClient app = new WebClient())
+                using (WebClient client = new WebClient())
                 {
-                	app.Proxy = GetProxy();
-                    return app.DownloadString(zendeniaURL + path);
+                	client.Proxy = GetProxy();
+                    return client.DownloadString(zendeniaURL + path);
                 }
             }
             catch (WebException we)
